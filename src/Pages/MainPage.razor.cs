@@ -17,6 +17,7 @@ using System.Linq.Expressions;
 
 namespace KafkaSender.Pages;
 
+[Route("/")]
 [Route("/main")]
 [Authorize]
 public class MainPage : ComponentBase
@@ -276,8 +277,8 @@ public class MainPage : ComponentBase
     }
 
     /// <summary>
-    /// Awaits a single-element task list. The total is the sum of the returned counts, and a 401
-    /// contributes 0 instead of stopping the total message.
+    /// Old sellings and old subscriptions are sent concurrently. The total is the sum of the
+    /// returned counts, and a 401 contributes 0 instead of stopping the total message.
     /// </summary>
     public async Task SendOldSellingsAndSubscriptions()
     {
@@ -287,6 +288,7 @@ public class MainPage : ComponentBase
         // Task.WhenAll returns results in list order. Sum does not depend on that order.
         var results = await Task.WhenAll(new List<Task<int>>
         {
+            SendOldSellings(),
             SendOldSubscriptionAgreements()
         });
 
