@@ -2,6 +2,8 @@
 // the records of data.json that the real server would read from 1C, logging them as sent instead
 // of publishing them to Kafka.
 using System.Collections.Concurrent;
+using System.Text.Encodings.Web;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Mvc;
 
@@ -14,6 +16,7 @@ app.UseCors();
 var users = app.Configuration.GetSection("Users").Get<Dictionary<string, string>>() ?? [];
 var data = JsonNode.Parse(File.ReadAllText(Path.Combine(app.Environment.ContentRootPath, "data.json")))!.AsObject();
 var tokens = new ConcurrentDictionary<string, bool>();
+var logJson = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
 string IssueToken()
 {
@@ -50,7 +53,7 @@ IResult Send(HttpRequest request, string dataSet, string? date = null, string? p
 
     foreach (var record in records)
     {
-        app.Logger.LogInformation("Sent to {DataSet}: {Record}", dataSet, record!.ToJsonString());
+        app.Logger.LogInformation("Sent to {DataSet}: {Record}", dataSet, record!.ToJsonString(logJson));
     }
 
     return Results.Text(records.Count.ToString());
