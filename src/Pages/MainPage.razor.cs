@@ -85,8 +85,8 @@ public class MainPage : ComponentBase
     /// <summary>
     /// Each single-export handler follows the same order. It zeroes its counter so the card shows 0
     /// while the request runs, then sets isLoading, posts with an empty body, and parses the
-    /// response body as the count. The response body must be a bare integer. Any other non-401
-    /// response makes int.Parse throw a FormatException, and the snackbar is not shown.
+    /// response body as the count. The response body must be a bare integer. Any other error
+    /// status throws before the body is parsed, and ProcessSend shows it.
     /// </summary>
     private async Task SendCategories()
     { 
@@ -96,7 +96,7 @@ public class MainPage : ComponentBase
 
         var response = await HttpService.PostAsync($"{ApiUrl}/api/categories/send-categories", null);
 
-        // Only 401 is handled. Other error statuses fall through to int.Parse.
+        // 401 is handled here. Other error statuses throw at EnsureSuccessStatusCode.
         if (response.StatusCode == HttpStatusCode.Unauthorized)
         {
             ProcessUnauthorized();
@@ -105,6 +105,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         // After the reset above, this sum equals the parsed value. For example, a body of "42"
@@ -139,6 +140,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         ReceiptsCount = ReceiptsCount + int.Parse(content);
@@ -172,6 +174,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         ActsCount = ActsCount + int.Parse(content);
@@ -199,6 +202,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         ServiceCentersMessageCount = ServiceCentersMessageCount + int.Parse(content);
@@ -245,6 +249,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         SubscriptionAgreementsMessageCount = SubscriptionAgreementsMessageCount + int.Parse(content);
@@ -269,6 +274,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         SellingsMessageCount = SellingsMessageCount + int.Parse(content);
@@ -355,6 +361,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         return int.Parse(content);
@@ -380,6 +387,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         return int.Parse(content);
@@ -406,6 +414,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         return int.Parse(content);
@@ -430,6 +439,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         return int.Parse(content);
@@ -453,6 +463,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         DeviceMovementsMessageCount = DeviceMovementsMessageCount + int.Parse(content);
@@ -476,6 +487,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         PaymentsMessageCount = PaymentsMessageCount + int.Parse(content);
@@ -499,6 +511,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         BuyoutsMessageCount = BuyoutsMessageCount + int.Parse(content);
@@ -529,6 +542,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         FixedAssetsMessagesCount = FixedAssetsMessagesCount + int.Parse(content);
@@ -556,6 +570,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         OrderMessagesCount = OrderMessagesCount + int.Parse(content);
@@ -579,6 +594,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         PartMessagesCount = PartMessagesCount + int.Parse(content);
@@ -602,6 +618,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         WarehousePartMessagesCount = WarehousePartMessagesCount + int.Parse(content);
@@ -625,6 +642,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         ServiceMessagesCount = ServiceMessagesCount + int.Parse(content);
@@ -648,6 +666,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         EquipmentTransferToClientCount = EquipmentTransferToClientCount + int.Parse(content);
@@ -671,6 +690,7 @@ public class MainPage : ComponentBase
 
         isLoading = false;
 
+        response.EnsureSuccessStatusCode();
         var content = await response.Content.ReadAsStringAsync();
 
         EquipmentTransferFromClientCount = EquipmentTransferFromClientCount + int.Parse(content);
@@ -691,6 +711,28 @@ public class MainPage : ComponentBase
         Snackbar.Configuration.SnackbarVariant = Variant.Filled;
         Snackbar.Configuration.ShowTransitionDuration = 0;
         Snackbar.Add("Пользователь не авторизован", Severity.Error);
+    }
+
+    /// <summary>
+    /// Runs a card's export. A failed request or an error status stops the progress bar and shows
+    /// the error, instead of leaving the click handler with an exception.
+    /// </summary>
+    private async Task ProcessSend(Func<Task> send)
+    {
+        try
+        {
+            await send();
+        }
+        catch (HttpRequestException exception)
+        {
+            isLoading = false;
+            // In the browser an error status's message is a resource key, so the status is shown.
+            var reason = exception.StatusCode is { } status ? $"{(int)status} {status}" : exception.Message;
+            Snackbar.Configuration.PositionClass = Defaults.Classes.Position.BottomCenter;
+            Snackbar.Configuration.SnackbarVariant = Variant.Filled;
+            Snackbar.Configuration.ShowTransitionDuration = 0;
+            Snackbar.Add($"Ошибка отправки: {reason}", Severity.Error);
+        }
     }
 
     /// <summary>
@@ -815,7 +857,7 @@ public class MainPage : ComponentBase
             // EventCallback with this as receiver makes Blazor re-render the page when the send
             // task finishes. That is what makes the new counter and the cleared progress bar
             // appear.
-            card.AddAttribute(1, nameof(MudButton.OnClick), EventCallback.Factory.Create<MouseEventArgs>(this, send));
+            card.AddAttribute(1, nameof(MudButton.OnClick), EventCallback.Factory.Create<MouseEventArgs>(this, () => ProcessSend(send)));
             card.AddAttribute(2, nameof(MudButton.Color), Color.Primary);
             card.AddAttribute(3, nameof(MudButton.Variant), Variant.Filled);
             card.AddAttribute(4, nameof(MudButton.Size), Size.Large);

@@ -11,10 +11,21 @@ namespace KafkaSender.Services;
 /// </summary>
 public class AuthService(HttpService httpService, ITokenService tokenService, IOptions<ApiOptions> apiOptions) : IAuthService
 {
+    /// <summary>
+    /// A refusal, or a request that does not reach the API, gives a failed result with its reason.
+    /// </summary>
     public async Task<Result<string>> AuthorizeAsync(string username, string password)
     {
-        var response = await httpService.PostAsync($"{apiOptions.Value.Url}/api/auth/login",
-            JsonContent.Create(new AuthModel(username, password)));
+        HttpResponseMessage response;
+        try
+        {
+            response = await httpService.PostAsync($"{apiOptions.Value.Url}/api/auth/login",
+                JsonContent.Create(new AuthModel(username, password)));
+        }
+        catch (HttpRequestException exception)
+        {
+            return Result.Fail(exception.Message);
+        }
 
         if (!response.IsSuccessStatusCode)
         {

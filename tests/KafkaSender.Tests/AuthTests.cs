@@ -23,7 +23,7 @@ public class AuthTests
         var inputs = app.FindAll("input");
         inputs[0].Change(username);
         inputs[1].Change(password);
-        app.Find("button").Click();
+        app.FindAll("button").Single(button => button.TextContent == "Войти").Click();
     }
 
     [Fact]
@@ -67,7 +67,7 @@ public class AuthTests
     }
 
     [Fact]
-    public async Task RefusedSignInShowsTheRefusalAndStoresNothing()
+    public async Task RefusedOrFailedSignInShowsWhyAndStoresNothing()
     {
         await using var context = new ExportApiContext(null);
         context.Answer = _ => Text(HttpStatusCode.Unauthorized, "Неверный логин или пароль");
@@ -77,6 +77,14 @@ public class AuthTests
 
         app.WaitForAssertion(() => Assert.Contains(context.Services.GetService<ISnackbar>()!.ShownSnackbars,
             snackbar => snackbar.Message == "Неверный логин или пароль"));
+        Assert.Equal("http://localhost/login", context.Services.GetService<NavigationManager>()!.Uri);
+        Assert.Empty(context.StoredTokens);
+
+        context.Answer = _ => throw new HttpRequestException("Failed to fetch");
+        SignIn(app, "operator", "secret");
+
+        app.WaitForAssertion(() => Assert.Contains(context.Services.GetService<ISnackbar>()!.ShownSnackbars,
+            snackbar => snackbar.Message == "Failed to fetch"));
         Assert.Equal("http://localhost/login", context.Services.GetService<NavigationManager>()!.Uri);
         Assert.Empty(context.StoredTokens);
     }

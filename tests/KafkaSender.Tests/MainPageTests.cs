@@ -81,4 +81,25 @@ public class MainPageTests : IDisposable
         Assert.EndsWith("Отправлено записей: 0", CardText(page, "Send Orders"));
         Assert.False(page.FindComponent<MudProgressLinear>().Instance.Indeterminate);
     }
+
+    [Fact]
+    public void FailedExportShowsTheErrorKeepsZeroAndStopsTheProgressBar()
+    {
+        var snackbar = _context.Services.GetService<ISnackbar>()!;
+        var page = Render();
+
+        _context.Answer = _ => new HttpResponseMessage(HttpStatusCode.InternalServerError) { Content = new StringContent("1C is not reachable") };
+        Click(page, "Send Payments");
+
+        page.WaitForAssertion(() => Assert.Contains(snackbar.ShownSnackbars, shown => shown.Message == "Ошибка отправки: 500 InternalServerError"));
+        Assert.EndsWith("Отправлено записей: 0", CardText(page, "Send Payments"));
+        Assert.False(page.FindComponent<MudProgressLinear>().Instance.Indeterminate);
+
+        _context.Answer = _ => throw new HttpRequestException("Failed to fetch");
+        Click(page, "Send Agreements");
+
+        page.WaitForAssertion(() => Assert.Contains(snackbar.ShownSnackbars, shown => shown.Message.Contains("Failed to fetch")));
+        Assert.EndsWith("Отправлено записей: 0", CardText(page, "Send Agreements"));
+        Assert.False(page.FindComponent<MudProgressLinear>().Instance.Indeterminate);
+    }
 }
